@@ -13,6 +13,10 @@ using Il2CppScheduleOne.Persistence;
 using Il2CppScheduleOne.PlayerScripts;
 using SewerKeyJingle.Core;
 
+[assembly: MelonInfo(
+    typeof(SewerKeyJingle.SewerKeyJingleMod), "Sewer Key Jingle", "1.0.0",
+    "Sewer Key Jingle developers")]
+
 namespace SewerKeyJingle;
 
 /// <summary>
