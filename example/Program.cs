@@ -1,13 +1,13 @@
 /*
- * Runs the mod here in place of the game and its loader. As the loader does, it finds the MelonInfo
- * attribute in the mod's assembly, creates the mod and calls OnInitializeMelon. As the game does, it
+ * Runs the mod here in place of the game and its loader. It loads the mod from its assembly through
+ * the MelonLoader stand-in, which finds the MelonInfo attribute, creates the mod and calls
+ * OnInitializeMelon. As the game does, it
  * steps a fixed clock at 10 frames a second, calling OnUpdate each frame: a main menu, then a game
  * scene where the world key shows up 40 m from the player, who walks up to it, stays near it, walks
  * out of range, comes back and picks it up; then the menu again and quit. Settings come from
  * UserData/MelonPreferences.cfg in the working directory, where present.
  */
 using System;
-using System.Reflection;
 using Il2CppScheduleOne.DevUtilities;
 using Il2CppScheduleOne.ItemFramework;
 using Il2CppScheduleOne.Map;
@@ -20,11 +20,7 @@ using UnityEngine;
 // The player's x position (m) at a time (s), walked in straight lines between these points.
 (float Time, float X)[] path = { (0, 0), (5, 0), (15, 30), (27, 30), (32, 0), (35, 0), (40, 35) };
 
-MelonInfoAttribute info = typeof(SewerKeyJingleMod).Assembly.GetCustomAttribute<MelonInfoAttribute>()!;
-var mod = (MelonMod)Activator.CreateInstance(info.SystemType)!;
-mod.Info = info;
-mod.LoggerInstance = new MelonLogger.Instance(info.Name);
-mod.OnInitializeMelon();
+MelonMod mod = MelonMod.Load(typeof(SewerKeyJingleMod).Assembly);
 
 var loadManager = new LoadManager();
 Singleton<LoadManager>.Instance = loadManager;

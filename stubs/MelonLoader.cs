@@ -2,11 +2,12 @@
  * Stand-in for MelonLoader, the mod loader that hosts this mod in the game. It holds only what the
  * mod, the example and the tests use: the MelonInfo attribute, the MelonMod base with its logger,
  * and preferences whose stored values are read from UserData/MelonPreferences.cfg (TOML) under the
- * working directory. The host (the example or a test) does the loading itself.
+ * working directory. Load does the loader's part for the host (the example or a test).
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Tomlet;
 using Tomlet.Models;
 using UnityEngine;
@@ -34,8 +35,22 @@ public sealed class MelonInfoAttribute : Attribute
 /// <summary>Base of a mod; the loader sets Info and LoggerInstance, then calls the callbacks.</summary>
 public abstract class MelonMod
 {
-    public MelonInfoAttribute Info { get; set; } = null!;
-    public MelonLogger.Instance LoggerInstance { get; set; } = null!;
+    public MelonInfoAttribute Info { get; private set; } = null!;
+    public MelonLogger.Instance LoggerInstance { get; private set; } = null!;
+
+    /// <summary>
+    /// Creates the mod type that the assembly's MelonInfo attribute names, gives it its Info and
+    /// logger, and calls OnInitializeMelon.
+    /// </summary>
+    public static MelonMod Load(Assembly assembly)
+    {
+        var info = assembly.GetCustomAttribute<MelonInfoAttribute>()!;
+        var mod = (MelonMod)Activator.CreateInstance(info.SystemType)!;
+        mod.Info = info;
+        mod.LoggerInstance = new MelonLogger.Instance(info.Name);
+        mod.OnInitializeMelon();
+        return mod;
+    }
 
     public virtual void OnInitializeMelon() { }
     public virtual void OnUpdate() { }
@@ -49,7 +64,7 @@ public static class MelonLogger
     {
         private readonly string _name;
 
-        public Instance(string name) => _name = name;
+        internal Instance(string name) => _name = name;
 
         public void Msg(string text) => Console.WriteLine($"[{Time.unscaledTime:0.0}] [{_name}] {text}");
         public void Warning(string text) => Msg($"[Warning] {text}");

@@ -105,7 +105,6 @@ public class MonoBehaviour : Behaviour { }
 
 public sealed class AudioClip : Object
 {
-    private float[] _data = Array.Empty<float>();
     private int _lengthSamples, _channels, _frequency;
 
     /// <summary>Length in seconds.</summary>
@@ -115,13 +114,10 @@ public sealed class AudioClip : Object
         string name, int lengthSamples, int channels, int frequency, bool stream) =>
         new() { name = name, _lengthSamples = lengthSamples, _channels = channels, _frequency = frequency };
 
-    /// <summary>Keeps the samples; false when they don't fit the clip at the offset.</summary>
+    /// <summary>False when the samples don't fit the clip at the offset; no sound is made of them.</summary>
     public bool SetData(Il2CppStructArray<float> data, int offsetSamples)
     {
-        if (offsetSamples < 0 || (offsetSamples + data.Managed.Length) > _lengthSamples * _channels)
-            return false;
-        _data = data.Managed;
-        return true;
+        return offsetSamples >= 0 && offsetSamples + data.Managed.Length <= _lengthSamples * _channels;
     }
 }
 

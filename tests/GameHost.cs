@@ -6,7 +6,6 @@
  */
 using System;
 using System.IO;
-using System.Reflection;
 using Il2CppScheduleOne.DevUtilities;
 using Il2CppScheduleOne.ItemFramework;
 using Il2CppScheduleOne.Map;
@@ -45,11 +44,7 @@ internal sealed class GameHost : IDisposable
         Sewers = new SewerManager { RandomWorldSewerKeyPickup = Pickup, SewerKeyItem = key };
         NetworkSingleton<SewerManager>.Instance = Sewers;
 
-        var info = typeof(SewerKeyJingleMod).Assembly.GetCustomAttribute<MelonInfoAttribute>()!;
-        Mod = (SewerKeyJingleMod)Activator.CreateInstance(info.SystemType)!;
-        Mod.Info = info;
-        Mod.LoggerInstance = new MelonLogger.Instance(info.Name);
-        Mod.OnInitializeMelon();
+        Mod = (SewerKeyJingleMod)MelonMod.Load(typeof(SewerKeyJingleMod).Assembly);
     }
 
     public string Log => _log.ToString();

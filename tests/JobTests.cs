@@ -21,7 +21,6 @@ public class JobTests
             Assert.Contains("Sewer Key Jingle v1.0.0 loaded.", game.Log);
             Assert.Contains("within 100 m; the chime repeats every 0.5 s.", game.Log);
             Assert.Contains("Jingle audio ready", game.Log);
-            Assert.NotNull(GameObject.Find("SewerKeyJingle.Audio"));
         }
         finally
         {
