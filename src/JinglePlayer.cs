@@ -121,7 +121,7 @@ internal sealed class JinglePlayer
                 "SewerKeyJingle",
                 samples.Length,
                 channels: 1,
-                frequency: 44100,
+                frequency: JingleSynth.SampleRate,
                 stream: false);
             if (clip == null)
                 throw new InvalidOperationException("AudioClip.Create returned null");

@@ -12,7 +12,7 @@ namespace SewerKeyJingle.Core;
 /// <summary>Builds the "procedural high twinkle" played by JinglePlayer.</summary>
 internal static class JingleSynth
 {
-    private const int SampleRate = 44100;
+    public const int SampleRate = 44100;
     private const float NoteSpacing = 0.09f;
     private const float NoteLength = 0.35f;
     private const float Attack = 0.005f;
