@@ -1,11 +1,10 @@
 /*
  * Runs the mod here in place of the game and its loader. It loads the mod from its assembly through
  * the MelonLoader stand-in, which finds the MelonInfo attribute, creates the mod and calls
- * OnInitializeMelon. As the game does, it
- * steps a fixed clock at 10 frames a second, calling OnUpdate each frame: a main menu, then a game
- * scene where the world key shows up 40 m from the player, who walks up to it, stays near it, walks
- * out of range, comes back and picks it up; then the menu again and quit. Settings come from
- * UserData/MelonPreferences.cfg in the working directory, where present.
+ * OnInitializeMelon. As the game does, it steps a fixed clock at 10 frames a second, calling OnUpdate
+ * each frame: a main menu, then a game scene where the world key shows up 40 m from the player, who
+ * walks up to it, stays near it, walks out of range, comes back and picks it up; then the menu again
+ * and quit. Settings come from UserData/MelonPreferences.cfg in the working directory, where present.
  */
 using System;
 using Il2CppScheduleOne.DevUtilities;
